@@ -78,17 +78,11 @@ namespace UnityEngine
     public class Transform : Component
     {
         internal readonly List<Transform> children = new List<Transform>();
-        private Transform parent;
         public Vector3 localPosition { get; set; }
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
 
-        public void SetParent(Transform p)
-        {
-            parent?.children.Remove(this);
-            parent = p;
-            p?.children.Add(this);
-        }
+        public void SetParent(Transform p) => p.children.Add(this);
     }
 
     public class RectTransform : Transform
