@@ -1,6 +1,7 @@
 // The start: does the loader's and the game's part. It loads the add-on, gives the local player one item
 // at each grid position given as x,y, adds the plugin (its Awake attaches the patches), then refreshes
-// the storage panel and deposits all, as the player's clicks would, and prints what came back.
+// the storage panel, lays it out as the engine does before drawing, deposits all, as the player's clicks
+// would, and prints what came back.
 using System;
 using System.Linq;
 using HarmonyLib;
@@ -23,6 +24,7 @@ new GameObject().AddComponent<Plugin>();
 
 ui.RefreshPlayer();
 var grid = AccessTools.StaticFieldRefAccess<RectTransform>(typeof(StorageUI), "_playerGrid");
+LayoutRebuilder.ForceRebuildLayoutImmediate(grid);
 var layout = grid.GetComponent<GridLayoutGroup>();
 var slots = Enumerable.Range(0, grid.childCount).Select(i => grid.GetChild(i)).ToList();
 int shown = slots.Count(s => s.GetComponent<RectTransform>().sizeDelta.x == 51f && s.GetComponent<CanvasRenderer>().GetAlpha() == 1f);

@@ -176,6 +176,10 @@ namespace StorageCoreSeneaLBridge
                     Transform child = pg.GetChild(i);
                     if (child == null || child.gameObject == null) continue;
 
+                    // The layout group places every slot that does not ignore layout, so the slots
+                    // past the viewport are left out of it and stay where they are moved below.
+                    (child.GetComponent<LayoutElement>() ?? child.gameObject.AddComponent<LayoutElement>()).ignoreLayout = i >= 56;
+
                     // 56 is 8 columns times 7 rows, counted by child order under the grid, not by
                     // inventory position.
                     if (i >= 56) // Clean layout: index 0 to 55 represents the 8x7 viewport
@@ -217,7 +221,7 @@ namespace StorageCoreSeneaLBridge
                 // A layout whose cell size is already 51 is treated as this code's own and kept.
                 if (gridLayout != null && gridLayout.cellSize.x != 51f)
                 {
-                    UnityEngine.Object.Destroy(gridLayout);
+                    UnityEngine.Object.DestroyImmediate(gridLayout);
                 }
 
                 // A newly added layout starts with a cell size other than 51, so it always gets

@@ -38,6 +38,7 @@ namespace StorageCoreSeneaLBridge.Tests
             var grid = AccessTools.StaticFieldRefAccess<RectTransform>(typeof(StorageUI), "_playerGrid");
             var layout = grid.GetComponent<GridLayoutGroup>();
             Ui.RefreshPlayer();
+            LayoutRebuilder.ForceRebuildLayoutImmediate(grid);
 
             Assert.Same(layout, grid.GetComponent<GridLayoutGroup>());
             Assert.Single(grid.gameObject.GetComponentsInChildren<GridLayoutGroup>());
@@ -55,7 +56,11 @@ namespace StorageCoreSeneaLBridge.Tests
                 var slot = grid.GetChild(i);
                 Assert.Equal(i < 56 ? 1f : 0f, slot.GetComponent<CanvasRenderer>().GetAlpha());
                 if (i >= 56) Assert.Equal(new Vector3(-9999f, -9999f, 0f), slot.localPosition);
-                else Assert.Equal(new Vector2(51f, 51f), slot.GetComponent<RectTransform>().sizeDelta);
+                else
+                {
+                    Assert.Equal(new Vector2(51f, 51f), slot.GetComponent<RectTransform>().sizeDelta);
+                    Assert.Equal(new Vector3(i % 8 * 55f, -(i / 8) * 55f, 0f), slot.localPosition);
+                }
             }
         }
 

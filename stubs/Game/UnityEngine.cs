@@ -1,7 +1,7 @@
 /*
  * Stand-in for the Unity engine (UnityEngine and UnityEngine.UI), a host that can't be had here.
- * A GameObject holds its components and a Transform its children; nothing is laid out or drawn.
- * AddComponent calls the new component's Awake, as the engine does; Destroy removes a component at once.
+ * A GameObject holds its components and a Transform its children; nothing is drawn. AddComponent calls
+ * the new component's Awake, as the engine does; DestroyImmediate removes a component at once.
  */
 using System;
 using System.Collections.Generic;
@@ -24,7 +24,7 @@ namespace UnityEngine
 
     public class Object
     {
-        public static void Destroy(Object obj)
+        public static void DestroyImmediate(Object obj)
         {
             if (obj is Component c) c.gameObject.components.Remove(c);
         }
@@ -112,5 +112,26 @@ namespace UnityEngine.UI
         public Vector2 spacing { get; set; }
         public Corner startCorner { get; set; }
         public Axis startAxis { get; set; }
+    }
+
+    public class LayoutElement : MonoBehaviour
+    {
+        public bool ignoreLayout { get; set; }
+    }
+
+    public static class LayoutRebuilder
+    {
+        /// <summary>
+        /// The engine's layout pass before a frame is drawn, run by the start and the tests: a grid
+        /// layout puts each child that does not ignore layout in the next cell, row by row.
+        /// </summary>
+        public static void ForceRebuildLayoutImmediate(RectTransform rect)
+        {
+            var grid = rect.GetComponent<GridLayoutGroup>();
+            var placed = rect.children.Where(c => c.GetComponent<LayoutElement>()?.ignoreLayout != true).ToList();
+            for (int k = 0; k < placed.Count; k++)
+                placed[k].localPosition = new Vector3(k % grid.constraintCount * (grid.cellSize.x + grid.spacing.x),
+                    -(k / grid.constraintCount) * (grid.cellSize.y + grid.spacing.y), 0f);
+        }
     }
 }
