@@ -43,10 +43,10 @@ namespace StorageCoreSeneaLBridge
             {
                 var harmony = new Harmony(PluginGUID);
                 // A null result here skips all patching, including the deposit protection.
-                Type rib = AccessTools.TypeByName("StorageCore.StorageUI");
-                if (rib != null)
+                Type storageUIType = AccessTools.TypeByName("StorageCore.StorageUI");
+                if (storageUIType != null)
                 {
-                    MethodInfo refreshMethod = AccessTools.Method(rib, "RefreshPlayer");
+                    MethodInfo refreshMethod = AccessTools.Method(storageUIType, "RefreshPlayer");
                     if (refreshMethod != null)
                     {
                         harmony.Patch(refreshMethod,
@@ -54,7 +54,7 @@ namespace StorageCoreSeneaLBridge
                     }
                     
                     // Scan StorageCore types for bulk deposit methods
-                    Type[] types = rib.Assembly.GetTypes();
+                    Type[] types = storageUIType.Assembly.GetTypes();
                     // Every method named DepositAll, StoreAll or MoveAll is patched, static or
                     // instance and every overload, provided its type's name contains Container,
                     // Storage or Inventory. The prefix and postfix take no parameters, so they
@@ -162,18 +162,18 @@ namespace StorageCoreSeneaLBridge
         {
             try
             {
-                Type rib = AccessTools.TypeByName("StorageCore.StorageUI");
-                if (rib == null) return;
+                Type storageUIType = AccessTools.TypeByName("StorageCore.StorageUI");
+                if (storageUIType == null) return;
 
                 // The grid is read as a static field of the UI type, so there is one shared grid,
                 // not one per instance.
-                RectTransform pg = AccessTools.StaticFieldRefAccess<RectTransform>(rib, "_playerGrid");
-                if (pg == null) return;
+                RectTransform playerGrid = AccessTools.StaticFieldRefAccess<RectTransform>(storageUIType, "_playerGrid");
+                if (playerGrid == null) return;
 
-                int childCount = pg.childCount;
+                int childCount = playerGrid.childCount;
                 for (int i = 0; i < childCount; i++)
                 {
-                    Transform child = pg.GetChild(i);
+                    Transform child = playerGrid.GetChild(i);
                     if (child == null || child.gameObject == null) continue;
 
                     // The layout group places every slot that does not ignore layout, so the slots
@@ -217,7 +217,7 @@ namespace StorageCoreSeneaLBridge
                 }
 
                 // Replace a GridLayoutGroup that uses a different cell size
-                GridLayoutGroup gridLayout = pg.GetComponent<GridLayoutGroup>();
+                GridLayoutGroup gridLayout = playerGrid.GetComponent<GridLayoutGroup>();
                 // A layout whose cell size is already 51 is treated as this code's own and kept.
                 if (gridLayout != null && gridLayout.cellSize.x != 51f)
                 {
@@ -226,7 +226,7 @@ namespace StorageCoreSeneaLBridge
 
                 // A newly added layout starts with a cell size other than 51, so it always gets
                 // configured. The finished grid is 8×51+7×4 = 436 wide and 7×51+6×4 = 381 tall.
-                GridLayoutGroup glg = pg.GetComponent<GridLayoutGroup>() ?? pg.gameObject.AddComponent<GridLayoutGroup>();
+                GridLayoutGroup glg = playerGrid.GetComponent<GridLayoutGroup>() ?? playerGrid.gameObject.AddComponent<GridLayoutGroup>();
                 if (glg != null && glg.cellSize.x != 51f)
                 {
                     glg.constraint = GridLayoutGroup.Constraint.FixedColumnCount;
@@ -238,9 +238,9 @@ namespace StorageCoreSeneaLBridge
                 }
 
                 // Re-anchor the player grid panel
-                if (pg.localPosition.y != -36f)
+                if (playerGrid.localPosition.y != -36f)
                 {
-                    pg.localPosition = new Vector3(12f, -36f, pg.localPosition.z);
+                    playerGrid.localPosition = new Vector3(12f, -36f, playerGrid.localPosition.z);
                 }
             }
             catch (Exception ex)
