@@ -37,7 +37,7 @@ namespace StorageCoreSeneaLBridge
         private void Awake()
         {
             Log = Logger;
-            Log.LogInfo("Plugin StorageCore SeneaL UI Bridge v" + PluginVersion + " loaded! Applying reflection-free direct patches...");
+            Log.LogInfo("Plugin " + PluginName + " v" + PluginVersion + " loaded! Applying reflection-free direct patches...");
 
             try
             {
