@@ -54,12 +54,11 @@ namespace StorageCoreSeneaLBridge
                     }
                     
                     // Scan StorageCore types for bulk deposit methods
-                    Type[] types = storageUIType.Assembly.GetTypes();
                     // Every method named DepositAll, StoreAll or MoveAll is patched, static or
                     // instance and every overload, provided its type's name contains Container,
                     // Storage or Inventory. The prefix and postfix take no parameters, so they
                     // attach to any signature.
-                    foreach (var t in types)
+                    foreach (var t in storageUIType.Assembly.GetTypes())
                     {
                         if (t.Name.Contains("Container") || t.Name.Contains("Storage") || t.Name.Contains("Inventory"))
                         {
